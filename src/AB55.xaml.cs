@@ -14,10 +14,6 @@ using System.Text;
 
 using ReflectionStudio.Core.Events;
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Core.Reporting;
-using ReflectionStudio.Core.Reporting.DataFactory;
-using ReflectionStudio.Core.Reporting.DataSources;
-using ReflectionStudio.Core.Forms;
 
 
 
