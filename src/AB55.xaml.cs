@@ -41,8 +41,8 @@ namespace WPFExcelReport
         public DataSet setResult;
         private DataRow dwUI;
         private AB55Report m_rpt;
-        private string FACTORY;
-        private string STAFF;
+        private string FACTORY = "";
+        private string STAFF = "";
         public AB55()
         {
             InitializeComponent();
@@ -74,8 +74,8 @@ namespace WPFExcelReport
         }
 
         /// <summary>
-        /// Loads every finished subcontract order with no key filter. Each click merges the new
-        /// rows into setUI, so repeated clicks can add the same rows again to the grid.
+        /// Loads every finished subcontract order with no key filter. Each click empties setUI
+        /// before it merges the new rows, so repeated clicks don't add the same rows again.
         /// </summary>
         private void InitDataBinding()
         {
@@ -148,6 +148,7 @@ namespace WPFExcelReport
                     }
                 }
 
+                setUI.Clear();
                 setUI.Merge(dsResult);
                 this.DataContext = this.setUI;
 
@@ -155,6 +156,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                EventDispatcher.Instance.RaiseStatus("查询失败:" + ex.Message, StatusEventType.Message);
             }
         }
 

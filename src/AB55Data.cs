@@ -16,8 +16,8 @@ namespace WPFExcelReport
         { }
 
        /// <summary>
-       /// Returns an empty DataSet when the query yields no table or throws, so callers never get
-       /// null back.
+       /// Returns an empty DataSet when the query yields no table, so callers never get null
+       /// back. A failed query is traced and thrown on to BuildABPOS.
        /// </summary>
        public DataSet GetRawData(DataRow dwABPOS)
        {
@@ -119,13 +119,14 @@ namespace WPFExcelReport
            catch (Exception ex)
            {
                Tracer.Error(ex.StackTrace, ex);
+               throw;
            }
            return setRawData;
        }
 
        /// <summary>
-       /// Wraps GetRawData with status messages. Because GetRawData catches its own errors, "查询完成"
-       /// is raised even after a failed query.
+       /// Wraps GetRawData with status messages. "查询完成" is raised only when the query
+       /// succeeds; a failed query raises "查询失败" and returns an empty DataSet.
        /// </summary>
        public DataSet BuildABPOS(DataRow dwUI)
        {
@@ -143,6 +144,7 @@ namespace WPFExcelReport
            catch (Exception ex)
            {
                Tracer.Error(ABPOS + ex.StackTrace, ex);
+               EventDispatcher.Instance.RaiseStatus("查询失败:" + ex.Message, StatusEventType.Message);
            }
 
            return dsReport;
