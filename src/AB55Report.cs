@@ -63,7 +63,7 @@ namespace WPFExcelReport
         /// third data row goes to row 7. The header cells are fixed, so the template layout has to
         /// match them.
         /// </summary>
-        public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        public void FillInExcelData(ArrayList columns, DataSet setSource, int xStart = 2, int yStart = 1)
         {
             try
             {
@@ -77,7 +77,7 @@ namespace WPFExcelReport
                 exAgent.SetCellValue(23, 12, strDate, false);
 
                 int x = xStart, y = yStart;
-                DataTable tbABPOS = setSoruce.Tables["ABPOS"];
+                DataTable tbABPOS = setSource.Tables["ABPOS"];
                 foreach (DataRow row in tbABPOS.Rows)
                 {
                     y = yStart;
