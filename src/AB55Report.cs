@@ -110,12 +110,12 @@ namespace WPFExcelReport
         /// </summary>
         private void HideNullRows()
         {
-            int validRows = 0;
+            int hiddenRows = 0;
             int startRow, endRow, startColumn, endColumn;
 
             try
             {
-                validRows = 0;
+                hiddenRows = 0;
                 startRow = 1;
                 startColumn = 1;
 
@@ -132,7 +132,7 @@ namespace WPFExcelReport
                     value = exAgent.GetRangeValue(row, row, startColumn, endColumn).Trim();
                     if ((string)value == "0")
                     {
-                        validRows++;
+                        hiddenRows++;
                         exAgent.HideRows(row, startColumn , row, endColumn);
                     }
  
