@@ -23,8 +23,6 @@ namespace WPFExcelReport
        {
 
            DataSet dsResult = new DataSet();
-           DataSet dsTemp = new DataSet();
-           DataSet setData = new DataSet();
            DataSet setRawData = new DataSet();
            DataTable tableResult = null;
            // Only LFD is trimmed; KRS is compared as it stands, so a padded KRS matches only if
@@ -130,14 +128,13 @@ namespace WPFExcelReport
        /// </summary>
        public DataSet BuildABPOS(DataRow dwUI)
        {
-           string status = "查询完成";
            DataSet dsReport = new DataSet();
-           DataSet g_setData = new DataSet();
+           DataSet setData = new DataSet();
            try
            {
                EventDispatcher.Instance.RaiseStatus("查询开始", StatusEventType.Message);
-               g_setData = GetRawData(dwUI);
-               dsReport.Merge(g_setData);
+               setData = GetRawData(dwUI);
+               dsReport.Merge(setData);
                EventDispatcher.Instance.RaiseStatus("查询完成", StatusEventType.Completed );
 
            }
